@@ -508,7 +508,7 @@ namespace RAMinator.ViewModel
 					entityTitle = "O/S";
 					entityImage = "/RAMinator;component/Images/info_os.png";
 				}
-				if (entity.Key == "Bios")
+				if (entity.Key == "BIOS")
 				{
 					entityImage = "/RAMinator;component/Images/info_bios.png";
 				}
