@@ -26,7 +26,7 @@ namespace RAMinator
             try
             {
                 string appvers = Assembly.GetExecutingAssembly().GetName().Version.ToString();
-                string wurl = "https://www.memoryshop.example/raminatorreport.htm" + String.Format("?check&v={0}", appvers);
+                string wurl = Properties.Settings.Default.ReportServer + Constants.URL_ALLARIX_CHECKIF + String.Format("&v={0}", appvers);
                 // A body-less POST is sent; the version travels in the query string.
                 var response = await client.PostAsync(wurl, null);
                 versionCheck = await response.Content.ReadAsStringAsync();
@@ -41,7 +41,7 @@ namespace RAMinator
         {
             try
             {
-                string wurl = "https://www.memoryshop.example" + String.Format("/raminatorreport.htm?rating={0}", count);
+                string wurl = Properties.Settings.Default.ReportServer + String.Format(Constants.URL_ALLARIX_RATING, count);
                 var response = await client.PostAsync(wurl, null);
                 string result = await response.Content.ReadAsStringAsync();
                 // The body is read before the status check, so an error body is discarded.
@@ -103,7 +103,7 @@ namespace RAMinator
                 // Always sent as "report.txt", whatever the local file is called.
                 form.Add(new ByteArrayContent(file_bytes, 0, file_bytes.Length), "resultfile", "report.txt");
 
-                string wurl = "https://www.memoryshop.example/raminatorreport.htm?upload";
+                string wurl = Properties.Settings.Default.ReportServer + Constants.URL_ALLARIX_UPLOADIF;
                 var response = await client.PostAsync(wurl, form);
                 ReportId = await response.Content.ReadAsStringAsync();
                 

@@ -7,5 +7,9 @@ namespace RAMinator.Properties {
         public static Settings Default => defaultInstance;
         
         private static Settings defaultInstance = ((Settings)(global::System.Configuration.ApplicationSettingsBase.Synchronized(new Settings())));
+
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute(global::RAMinator.Constants.URL_ALLARIX_UPLOAD_SERVER)]
+        public string ReportServer => ((string)(this["ReportServer"]));
     }
 }
