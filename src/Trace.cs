@@ -91,12 +91,13 @@ namespace RAMinator
 
         public static void ShowException(Exception ex)
         {
-            if (IsActive() && File.Exists(fileNameTrace))
+            // A failed scan has already written the exception and closed the trace, and keeps the
+            // log file, so DialogError is shown whenever that file is there.
+            if (File.Exists(fileNameTrace))
             {
                 Write(ex);
-                // Closing flushes the exception line to disk before DialogError is shown.
-                // Afterwards IsActive is false, so a second call falls back to the plain message
-                // box.
+                // While the trace is still open, closing flushes the exception line to disk before
+                // DialogError is shown.
                 StopTrace();
                 RAMinator.DialogError dlg = new RAMinator.DialogError(ex);
                 dlg.ShowDialog();

@@ -331,9 +331,9 @@ namespace RAMinator.ViewModel
 
 		private async Task RatingSelectAsync(object arg)
 		{
-			// The argument is the zero-based star index as text, and the rating is one-based. For
-			// example, star index 2 gives rating 3. Text that is not a number throws here.
-			int rating = Int32.Parse(arg.ToString()) + 1;
+			// The argument is the star's Tag, its number "1" to "5" as text, and is the rating
+			// itself. For example, star 3 gives rating 3. Text that is not a number throws here.
+			int rating = Int32.Parse(arg.ToString());
 			// The old rating is kept so the stars can be restored if sending fails.
 			int oldRating = CurrentRating;
 			CurrentRating = rating;
@@ -358,7 +358,7 @@ namespace RAMinator.ViewModel
 
 		private void RatingHover(object arg)
 		{
-			int rating = Int32.Parse(arg.ToString()) + 1;
+			int rating = Int32.Parse(arg.ToString());
 			UpdateRatingStars(rating);
 		}
 
