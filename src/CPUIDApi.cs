@@ -322,7 +322,7 @@ namespace RAMinator
             if (GetChassisType() == "Notebook")
             {
                 int noOfMemDevices = m_pSDK.GetNumberOfMemoryDevices();
-                string hersteller = m_pSDK.GetSystemManufacturer();
+                string hersteller = m_pSDK.GetSystemManufacturer() ?? string.Empty;
                 string model = m_pSDK.GetSystemVersion() + ", " + m_pSDK.GetSystemProductName();
 
                 // On a notebook, memory that the total shows but no module accounts for counts as
@@ -491,10 +491,11 @@ namespace RAMinator
 
             result.AddText("Memory type", Lookup.GetMemoryType(m_pSDK.GetMemoryType()));
 
-            // The module sums are reset on every scan; they are only filled for notebooks, so on
-            // other chassis types they stay zero.
+            // The module sums and the soldered size are reset on every scan; they are only filled
+            // for notebooks, so on other chassis types they stay zero.
             sumTotal = m_pSDK.GetMemorySize();
 
+            sumOnBoard = 0;
             sumDIMM = 0;
             sumDIMM1 = 0;
             countDIMM = 0;
@@ -543,8 +544,6 @@ namespace RAMinator
 
 
             result.AddText("Memory size", GetSizeString(sumTotal));
-            // sumOnBoard is not reset here, so it keeps the value from the previous scan unless
-            // the notebook branch above sets it again.
             if (0 < sumOnBoard)
             {
                 result.AddText("DIMM size", GetSizeString(sumDIMM));
@@ -1025,9 +1024,9 @@ namespace RAMinator
                 result.AddText("Location", location);
                 result.AddText("Usage", usage);
                 result.AddText("Correction", correction);
-                // Any correction value other than "None" is taken as ECC; only an explicit "None"
-                // leads to reading the first module's SPD bytes.
-                if ( correction != "None" )
+                // A correction value other than "None", "Unknown" or "Other" is taken as ECC; for
+                // these three the first module's SPD bytes are read.
+                if ( correction != "None" && correction != "Unknown" && correction != "Other" )
                 {
                     ecc_mode = "ECC";
                 }
@@ -1204,15 +1203,17 @@ namespace RAMinator
                 if (!success)
                 {
                     Trace.Write("> SetupDiGetDeviceRegistryProperty[SPDRP_CLASS]: " + i.ToString() + ":=" + Marshal.GetLastWin32Error().ToString());
-                    // Stops the whole listing on the first device that lacks a class or
-                    // description, so devices after it are not listed.
-                    break;
+                    // A device that lacks a class or description is skipped and the next one is
+                    // read.
+                    getMoreInfo = Native.SetupDiEnumDeviceInfo(deviceInfoSet, i, deviceInfoData);
+                    continue;
                 }
                 success = Native.SetupDiGetDeviceRegistryPropertyA(deviceInfoSet, deviceInfoData, Native.SPDRP_DEVICEDESC, 0, device_Description, 1000, IntPtr.Zero);
                 if (!success)
                 {
                     Trace.Write("> SetupDiGetDeviceRegistryProperty[SPDRP_DEVICEDESC]: " + i.ToString() + ":=" + Marshal.GetLastWin32Error().ToString());
-                    break;
+                    getMoreInfo = Native.SetupDiEnumDeviceInfo(deviceInfoSet, i, deviceInfoData);
+                    continue;
                 }
                 string t_deviceDesc = device_Description.ToString();
 

@@ -20,12 +20,18 @@ namespace RAMinator
         #region Events
         private void cmdOpenTrace_Click(object sender, RoutedEventArgs e)
         {
-            // The wait cursor is set and cleared within the handler; if Process.Start throws, it
-            // stays overridden.
+            // The wait cursor is set and cleared within the handler, also when Process.Start
+            // throws.
             Mouse.OverrideCursor = Cursors.Wait;
-            System.Diagnostics.Process.Start(Trace.GetFileName());
-            e.Handled = true;
-            Mouse.OverrideCursor = null;
+            try
+            {
+                System.Diagnostics.Process.Start(Trace.GetFileName());
+                e.Handled = true;
+            }
+            finally
+            {
+                Mouse.OverrideCursor = null;
+            }
         }
 
         private void cmdOk_Click(object sender, RoutedEventArgs e)

@@ -29,6 +29,8 @@ namespace RAMinator
                 string wurl = Properties.Settings.Default.ReportServer + Constants.URL_ALLARIX_CHECKIF + String.Format("&v={0}", appvers);
                 // A body-less POST is sent; the version travels in the query string.
                 var response = await client.PostAsync(wurl, null);
+                // A status other than success, such as an error page, counts as a failure.
+                response.EnsureSuccessStatusCode();
                 versionCheck = await response.Content.ReadAsStringAsync();
             }
             catch

@@ -32,10 +32,12 @@ namespace RAMinator
                 options.Rewindable = false;
                 options.ReturnImmediately = true;
 
-                ManagementObjectSearcher searcher = new ManagementObjectSearcher(scope, query, options);
+                // The searcher, its results and each object are disposed once read.
+                using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(scope, query, options))
+                using (ManagementObjectCollection objects = searcher.Get())
                 // Win32_OperatingSystem normally yields one instance; a second instance would make
                 // Add throw on a duplicate property name.
-                foreach (ManagementObject processor in searcher.Get())
+                foreach (ManagementObject processor in objects)
                 {
                     PropertyDataCollection props = processor.Properties;
 
@@ -43,6 +45,7 @@ namespace RAMinator
                     {
                         Properties.Add(property.Name, property.Value);
                     }
+                    processor.Dispose();
                 }
             }
             catch (Exception ex)
@@ -70,10 +73,11 @@ namespace RAMinator
                 options.Rewindable = false;
                 options.ReturnImmediately = true;
 
-                ManagementObjectSearcher searcher = new ManagementObjectSearcher(scope, query, options);
+                using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(scope, query, options))
+                using (ManagementObjectCollection objects = searcher.Get())
                 // Each instance is one installed module; an empty enumeration returns an empty
                 // collection, not an error.
-                foreach (ManagementObject PhysicalMemory in searcher.Get())
+                foreach (ManagementObject PhysicalMemory in objects)
                 {
                     Properties = new Dictionary<string, object>();
 
@@ -84,6 +88,7 @@ namespace RAMinator
                         Properties.Add(property.Name, property.Value);
                     }
                     Strips.Add(Properties);
+                    PhysicalMemory.Dispose();
                 }
             }
             catch (Exception ex)

@@ -44,9 +44,12 @@ namespace System.Management
 
     public class PropertyDataCollection : List<PropertyData> { }
 
-    public class ManagementObject
+    // Nothing here holds a WMI resource, so Dispose has nothing to release.
+    public class ManagementObject : IDisposable
     {
         public PropertyDataCollection Properties { get; } = new PropertyDataCollection();
+
+        public void Dispose() { }
 
         internal void Add(string name, object value)
         {
@@ -54,7 +57,12 @@ namespace System.Management
         }
     }
 
-    public class ManagementObjectSearcher
+    public class ManagementObjectCollection : List<ManagementObject>, IDisposable
+    {
+        public void Dispose() { }
+    }
+
+    public class ManagementObjectSearcher : IDisposable
     {
         private readonly ObjectQuery query;
 
@@ -66,10 +74,10 @@ namespace System.Management
         /// <summary>
         /// The instances of the class after FROM, as "SELECT * FROM Win32_OperatingSystem" asks.
         /// </summary>
-        public List<ManagementObject> Get()
+        public ManagementObjectCollection Get()
         {
             string className = query.QueryString.Substring(query.QueryString.LastIndexOf(' ') + 1);
-            List<ManagementObject> instances = new List<ManagementObject>();
+            ManagementObjectCollection instances = new ManagementObjectCollection();
             if (className.Equals("Win32_OperatingSystem", StringComparison.OrdinalIgnoreCase))
             {
                 ManagementObject os = new ManagementObject();
@@ -88,6 +96,8 @@ namespace System.Management
             }
             return instances;
         }
+
+        public void Dispose() { }
 
         /// <summary>
         /// The value after the separator on the line that starts with the name, trimmed.

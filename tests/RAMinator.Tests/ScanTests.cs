@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using Xunit;
 
@@ -45,6 +46,40 @@ namespace RAMinator.Tests
             {
                 scanResult.Destroy();
             }
+        }
+
+        [Fact]
+        public void NotebookWithoutMakerGetsItsSlotsInTheSummary()
+        {
+            ScanResult scanResult = new ScanResult();
+            try
+            {
+                // The SDK is handed in before the scan, so CPUIDApi.Init keeps it.
+                object cpuApi = typeof(ScanResult).GetField("cpuApi", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(scanResult);
+                typeof(CPUIDApi).GetField("m_pSDK", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(cpuApi, new NotebookWithoutMaker());
+                typeof(CPUIDApi).GetField("m_pWMI", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(cpuApi, new WMIInfo());
+
+                Scan(scanResult);
+
+                var summary = scanResult.GetUISummary();
+                Assert.Equal("n/a", summary["Manufacturer"]);
+                Assert.Equal("12GB", summary["Slot #1"]);
+                Assert.Equal("8GB", summary["Slot #2"]);
+            }
+            finally
+            {
+                scanResult.Destroy();
+            }
+        }
+
+        /// <summary>
+        /// The sample notebook with two modules in three memory devices and no system maker.
+        /// </summary>
+        private class NotebookWithoutMaker : CPUIDSDK_TEST
+        {
+            public override string GetSystemManufacturer() => null;
+            public override int GetNumberOfSPDModules() => 2;
+            public override int GetNumberOfMemoryDevices() => 3;
         }
 
         /// <summary>
