@@ -723,13 +723,13 @@ namespace RAMinator
                 if (m_pSDK.GetSPDModuleNumberOfProfiles(slot) > 0)
                 {
                     float profileCasLatency = 0;
-                    float profileDuration = 0;
+                    float profileVoltage = 0;
                     float profileFrequency = 0;
 
-                    m_pSDK.GetSPDModuleProfileInfos(slot, 0, ref profileFrequency, ref profileCasLatency, ref profileDuration);
-                    if (profileDuration > 0f)
+                    m_pSDK.GetSPDModuleProfileInfos(slot, 0, ref profileFrequency, ref profileCasLatency, ref profileVoltage);
+                    if (profileVoltage > 0f)
                     {
-                        result.AddText("Nominal Voltage", string.Format(NumberFormatInfo.InvariantInfo, "{0:0.00} Volt", profileDuration));
+                        result.AddText("Nominal Voltage", string.Format(NumberFormatInfo.InvariantInfo, "{0:0.00} Volt", profileVoltage));
                     }
                     else
                     {
@@ -776,8 +776,8 @@ namespace RAMinator
                 float minTras;
                 float minTrc;
                 float profileCas;
-                float profileDur;
                 float profileFreq;
+                float profileVdd;
                 string profile;
 
                 if (m_pSDK.GetSPDModuleNumberOfProfiles(slot) > 0)
@@ -792,29 +792,28 @@ namespace RAMinator
                     for (int profileIndex = 0; profileIndex < m_pSDK.GetSPDModuleNumberOfProfiles(slot); profileIndex++)
                     {
                         profileCas = 0;
+                        profileVdd = 0;
                         profileFreq = 0;
-                        profileDur = 0;
 
-                        // The output values go into frequency, CAS and duration in that order,
-                        // while the earlier voltage call uses frequency, CAS and duration in a
-                        // different order; the names here are used as they are read.
-                        m_pSDK.GetSPDModuleProfileInfos(slot, profileIndex, ref profileDur, ref profileCas, ref profileFreq);
+                        // The output values are the frequency, the CAS latency and the nominal
+                        // voltage, in that order, as in the voltage call above.
+                        m_pSDK.GetSPDModuleProfileInfos(slot, profileIndex, ref profileFreq, ref profileCas, ref profileVdd);
 
                         profile = "JEDEC #" + (profileIndex + 1).ToString();
 
-                        spec = string.Format(string.Format(NumberFormatInfo.InvariantInfo, "{0:0.0}-", profileCas));
+                        spec = string.Format(NumberFormatInfo.InvariantInfo, "{0:0.0}-", profileCas);
                         // Turns the module's minimum times into clock counts at this profile's
                         // frequency, rounding up, e.g. 13750 with 800 gives 11000 / 1000 = 11.
-                        spec += string.Format("{0}-", (int)Math.Ceiling((float)(minTrcd * profileDur / 1000)));
-                        spec += string.Format("{0}-", (int)Math.Ceiling((float)(minTrp * profileDur / 1000)));
-                        spec += string.Format("{0}-", (int)Math.Ceiling((float)(minTras * profileDur / 1000)));
+                        spec += string.Format("{0}-", (int)Math.Ceiling((float)(minTrcd * profileFreq / 1000)));
+                        spec += string.Format("{0}-", (int)Math.Ceiling((float)(minTrp * profileFreq / 1000)));
+                        spec += string.Format("{0}-", (int)Math.Ceiling((float)(minTras * profileFreq / 1000)));
                         // tRC is only added when the module gives a value for it, so older tables
                         // end after tRAS.
                         if (minTrc > 0f)
                         {
-                            spec += string.Format("{0}-", (int)Math.Ceiling((float)(minTrc * profileDur / 1000)));
+                            spec += string.Format("{0}-", (int)Math.Ceiling((float)(minTrc * profileFreq / 1000)));
                         }
-                        spec += string.Format("@ {0} MHz", (int)profileDur);
+                        spec += string.Format("@ {0} MHz", (int)profileFreq);
                         result.AddText(profile, spec);
                     }
                 }
