@@ -277,9 +277,9 @@ namespace RAMinator
                 result.AddUISummary("RAM", GetSizeString(sumTotal));
 
                 // Physical memory total/free
-                Dictionary<string, object> win32_OperationSystem = m_pWMI.GetWMIPropertiesOS();
-                result.AddUISummary("RAM_PT", GetSizeKBytesAsString(System.Convert.ToUInt64(win32_OperationSystem["TotalVisibleMemorySize"])));
-                result.AddUISummary("RAM_PA", GetSizeKBytesAsString(System.Convert.ToUInt64(win32_OperationSystem["FreePhysicalMemory"])));
+                Dictionary<string, object> win32_OperatingSystem = m_pWMI.GetWMIPropertiesOS();
+                result.AddUISummary("RAM_PT", GetSizeKBytesAsString(System.Convert.ToUInt64(win32_OperatingSystem["TotalVisibleMemorySize"])));
+                result.AddUISummary("RAM_PA", GetSizeKBytesAsString(System.Convert.ToUInt64(win32_OperatingSystem["FreePhysicalMemory"])));
             }
 
             // RAM-Type
@@ -301,11 +301,11 @@ namespace RAMinator
             result.AddUISummary("RAM-Type", Lookup.GetMemoryType(m_pSDK.GetMemoryType()) + " " + value);
 
             // Frequency
-            float fFREQUENCY = m_pSDK.GetMemoryClockFrequency();
-            if (fFREQUENCY > 0d)
+            float frequency = m_pSDK.GetMemoryClockFrequency();
+            if (frequency > 0d)
             {
-                result.AddUISummary("Clock", GetFrequenceRounded(fFREQUENCY) + "MHz");
-                result.AddUISummary("Speedgrade", "min. " + GetFrequenceRounded(2 * fFREQUENCY) + "MHz");
+                result.AddUISummary("Clock", GetFrequencyRounded(frequency) + "MHz");
+                result.AddUISummary("Speedgrade", "min. " + GetFrequencyRounded(2 * frequency) + "MHz");
             }
 
             // total RAM on laptops is equal to the sum of all DIMM's
@@ -372,34 +372,34 @@ namespace RAMinator
                         // which is taken as an empty socket.
                         if (capacityString != "n/a")
                         {
-                            string memType = GetSizeString(capacity);
+                            string slotText = capacityString;
 
                             // ecc_mode is set while the DMI chapter is built, so AddDMIData must
                             // run before this summary; null means neither the DMI correction field
                             // nor the SPD bytes gave an answer.
                             if (ecc_mode != null)
                             {
-                                memType = memType + " " + ecc_mode;
+                                slotText = slotText + " " + ecc_mode;
                             }
                             else
                             {
                                 // use WMI informations "TotalWidth" and "DataWidth" when no ECC-Mode was assign while reading DMI
-                                int int_dataWidth = 0;
-                                int int_totalWidth = 0;
-                                int int_memoryFormat = 0;
+                                int dataWidth = 0;
+                                int totalWidth = 0;
+                                int memoryFormat = 0;
 
-                                m_pSDK.GetMemoryDeviceInfosExt(deviceIndex, ref designation, ref format, ref int_totalWidth, ref int_dataWidth, ref int_memoryFormat);
+                                m_pSDK.GetMemoryDeviceInfosExt(deviceIndex, ref designation, ref format, ref totalWidth, ref dataWidth, ref memoryFormat);
 
                                 // A 72-bit total width is 64 data bits plus 8 check bits, so it
                                 // marks ECC; 64 bits means no check bits, and other widths add
                                 // nothing.
-                                if (int_totalWidth == 72)
-                                    memType = memType + " ECC";
-                                else if (int_totalWidth == 64)
-                                    memType = memType + " Non-ECC";
+                                if (totalWidth == 72)
+                                    slotText = slotText + " ECC";
+                                else if (totalWidth == 64)
+                                    slotText = slotText + " Non-ECC";
                             }
 
-                            result.AddUISummary("Slot #" + index.ToString(), memType);
+                            result.AddUISummary("Slot #" + index.ToString(), slotText);
                         }
                         else
                         {
@@ -465,24 +465,24 @@ namespace RAMinator
         {
             result.AddChapter("Chipset information");
 
-            string item = m_pSDK.GetNorthBridgeVendor();
-            string vendor = m_pSDK.GetNorthBridgeModel();
+            string vendor = m_pSDK.GetNorthBridgeVendor();
+            string model = m_pSDK.GetNorthBridgeModel();
             string revision = m_pSDK.GetNorthBridgeRevision();
 
-            if (item != null && vendor != null && revision != null)
+            if (vendor != null && model != null && revision != null)
             {
-                result.AddText("Northbridge", item + " " + vendor + " rev. " + revision + "");
+                result.AddText("Northbridge", vendor + " " + model + " rev. " + revision + "");
             }
             else
             {
                 result.AddText("Northbridge", "n/a");
             }
-            item = m_pSDK.GetSouthBridgeVendor();
-            vendor = m_pSDK.GetSouthBridgeModel();
+            vendor = m_pSDK.GetSouthBridgeVendor();
+            model = m_pSDK.GetSouthBridgeModel();
             revision = m_pSDK.GetSouthBridgeRevision();
-            if (item != null && vendor != null && revision != null)
+            if (vendor != null && model != null && revision != null)
             {
-                result.AddText("Southbridge", item + " " + vendor + " rev. " + revision + "");
+                result.AddText("Southbridge", vendor + " " + model + " rev. " + revision + "");
             }
             else
             {
@@ -556,13 +556,13 @@ namespace RAMinator
 
             result.AddText("Channels", Lookup.GetChannelNumber(m_pSDK.GetMemoryNumberOfChannels()));
 
-            float DramFrequency = m_pSDK.GetMemoryClockFrequency();
-            result.AddFloat("Memory Frequency", "{0:0.0} MHz", DramFrequency);
+            float dramFrequency = m_pSDK.GetMemoryClockFrequency();
+            result.AddFloat("Memory Frequency", "{0:0.0} MHz", dramFrequency);
             
-            if (DramFrequency > 0d)
+            if (dramFrequency > 0d)
             {
-                result.AddText("Clock", GetFrequenceRounded(DramFrequency) + " MHz");
-                result.AddText("Speedgrade", "min. " + GetFrequenceRounded(2 * DramFrequency) + " MHz");
+                result.AddText("Clock", GetFrequencyRounded(dramFrequency) + " MHz");
+                result.AddText("Speedgrade", "min. " + GetFrequencyRounded(2 * dramFrequency) + " MHz");
             }
 
             result.AddFloat("CAS# latency(CL)", "{0:0.0}", m_pSDK.GetMemoryCASLatency());
@@ -572,7 +572,7 @@ namespace RAMinator
             result.AddInt("Command Rate(CR)", m_pSDK.GetMemoryCommandRate(), "{0}T");
         }
 
-        private int GetFrequenceRounded(float freqValue)
+        private int GetFrequencyRounded(float freqValue)
         {
             int result = 0;
             // Bsp: Trifft alle Taktraten (maximale Prozesserfrequenz je nach Vervielfacher)
@@ -906,12 +906,12 @@ namespace RAMinator
                 {
                     if (val != null)
                     {
-                        float V = System.Convert.ToSingle(val);
-                        if (V > 0f)
+                        float voltage = System.Convert.ToSingle(val);
+                        if (voltage > 0f)
                         {
                             // WMI gives the configured voltage in millivolts, e.g. 1200 gives
                             // "1.20 Volt".
-                            result.AddText("Nominal Voltage", string.Format(NumberFormatInfo.InvariantInfo, "{0:0.00} Volt", V / 1000f));
+                            result.AddText("Nominal Voltage", string.Format(NumberFormatInfo.InvariantInfo, "{0:0.00} Volt", voltage / 1000f));
                         }
                         else
                         {
@@ -1174,11 +1174,9 @@ namespace RAMinator
         {
             // An empty class GUID together with DIGCF_ALLCLASSES lists present devices of every
             // class.
-            Guid[] guidArray = new Guid[1];
+            Guid classGuid = Guid.Empty;
 
-            guidArray[0] = Guid.Empty;
-
-            IntPtr deviceInfoSet = Native.SetupDiGetClassDevsA(ref guidArray[0], 0, IntPtr.Zero, Native.DIGCF_ALLCLASSES | Native.DIGCF_PRESENT);
+            IntPtr deviceInfoSet = Native.SetupDiGetClassDevsA(ref classGuid, 0, IntPtr.Zero, Native.DIGCF_ALLCLASSES | Native.DIGCF_PRESENT);
             if (deviceInfoSet.ToInt32() == -1)
             {
                 Trace.Write("*** Error in SetupDiCreateDeviceInfoList: " + Marshal.GetLastWin32Error().ToString());
@@ -1191,14 +1189,14 @@ namespace RAMinator
             // The first device is read here and the loop reads the next one at its end, so the
             // loop ends when no more devices are returned.
             bool getMoreInfo = Native.SetupDiEnumDeviceInfo( deviceInfoSet, 0, deviceInfoData );
-            int diskDriveCount = 0;
+            int controllerCount = 0;
 
-            StringBuilder class_Description = new StringBuilder(1000);
-            StringBuilder device_Description = new StringBuilder(1000);
+            StringBuilder className = new StringBuilder(Native.MAX_DEV_LEN);
+            StringBuilder deviceDescription = new StringBuilder(Native.MAX_DEV_LEN);
             
             for (uint i = 1; getMoreInfo; i++)
             {
-                bool success = Native.SetupDiGetDeviceRegistryPropertyA(deviceInfoSet, deviceInfoData, Native.SPDRP_CLASS, 0, class_Description, 1000, IntPtr.Zero);
+                bool success = Native.SetupDiGetDeviceRegistryPropertyA(deviceInfoSet, deviceInfoData, Native.SPDRP_CLASS, 0, className, Native.MAX_DEV_LEN, IntPtr.Zero);
                 if (!success)
                 {
                     Trace.Write("> SetupDiGetDeviceRegistryProperty[SPDRP_CLASS]: " + i.ToString() + ":=" + Marshal.GetLastWin32Error().ToString());
@@ -1207,49 +1205,49 @@ namespace RAMinator
                     getMoreInfo = Native.SetupDiEnumDeviceInfo(deviceInfoSet, i, deviceInfoData);
                     continue;
                 }
-                success = Native.SetupDiGetDeviceRegistryPropertyA(deviceInfoSet, deviceInfoData, Native.SPDRP_DEVICEDESC, 0, device_Description, 1000, IntPtr.Zero);
+                success = Native.SetupDiGetDeviceRegistryPropertyA(deviceInfoSet, deviceInfoData, Native.SPDRP_DEVICEDESC, 0, deviceDescription, Native.MAX_DEV_LEN, IntPtr.Zero);
                 if (!success)
                 {
                     Trace.Write("> SetupDiGetDeviceRegistryProperty[SPDRP_DEVICEDESC]: " + i.ToString() + ":=" + Marshal.GetLastWin32Error().ToString());
                     getMoreInfo = Native.SetupDiEnumDeviceInfo(deviceInfoSet, i, deviceInfoData);
                     continue;
                 }
-                string t_deviceDesc = device_Description.ToString();
+                string description = deviceDescription.ToString();
 
-                if (t_deviceDesc.Contains("controller") ||
-                    t_deviceDesc.Contains("Controller") ||
-                    t_deviceDesc.StartsWith("hdc", StringComparison.OrdinalIgnoreCase) ||
-                    t_deviceDesc.StartsWith("scsiadapter", StringComparison.OrdinalIgnoreCase)
+                if (description.Contains("controller") ||
+                    description.Contains("Controller") ||
+                    description.StartsWith("hdc", StringComparison.OrdinalIgnoreCase) ||
+                    description.StartsWith("scsiadapter", StringComparison.OrdinalIgnoreCase)
                     )
                 {
-                    diskDriveCount++;
+                    controllerCount++;
 
-                    result.AddSubChapter("Device controller #" + diskDriveCount.ToString());
+                    result.AddSubChapter("Device controller #" + controllerCount.ToString());
 
-                    result.AddText("ClassName", class_Description.ToString());
+                    result.AddText("ClassName", className.ToString());
 
-                    result.AddText("Name", t_deviceDesc);
+                    result.AddText("Name", description);
 
                     // The description buffer is reused for friendly name and hardware ID; the
                     // description was copied to a string before this.
-                    success = Native.SetupDiGetDeviceRegistryPropertyA(deviceInfoSet, deviceInfoData, Native.SPDRP_FRIENDLYNAME, 0, device_Description, 1000, IntPtr.Zero);
+                    success = Native.SetupDiGetDeviceRegistryPropertyA(deviceInfoSet, deviceInfoData, Native.SPDRP_FRIENDLYNAME, 0, deviceDescription, Native.MAX_DEV_LEN, IntPtr.Zero);
                     if (!success)
                     {
                         result.AddText("FriendlyName", "n/a");
                     }
                     else
                     {
-                        result.AddText("FriendlyName", device_Description.ToString());
+                        result.AddText("FriendlyName", deviceDescription.ToString());
                     }
 
-                    success = Native.SetupDiGetDeviceRegistryPropertyA(deviceInfoSet, deviceInfoData, Native.SPDRP_HARDWAREID, 0, device_Description, 1000, IntPtr.Zero);
+                    success = Native.SetupDiGetDeviceRegistryPropertyA(deviceInfoSet, deviceInfoData, Native.SPDRP_HARDWAREID, 0, deviceDescription, Native.MAX_DEV_LEN, IntPtr.Zero);
                     if (!success)
                     {
                         result.AddText("Hardware-ID", "n/a");
                     }
                     else
                     {
-                        result.AddText("Hardware-ID", device_Description.ToString());
+                        result.AddText("Hardware-ID", deviceDescription.ToString());
                     }
                 }
 
@@ -1280,25 +1278,25 @@ namespace RAMinator
 
                 result.AddText("BusType", Lookup.GetStorageDeviceBusType(m_pSDK.GetStorageDeviceBusType(i)));
 
-                uint t_flag = m_pSDK.GetStorageDeviceFeatureFlag(i);
+                uint featureFlags = m_pSDK.GetStorageDeviceFeatureFlag(i);
 
                 string features = string.Empty;
 
                 // Bit 0 means SSD, bit 1 SMART, bit 2 TRIM; a drive with none of them gets no
                 // feature line.
-                if ( (t_flag & 0x1) == 0x1 )
+                if ( (featureFlags & 0x1) == 0x1 )
                 {
                     if (features.Length > 0)
                         features += ", ";
                     features += "SSD";
                 }
-                if ((t_flag & 0x2) == 0x2)
+                if ((featureFlags & 0x2) == 0x2)
                 {
                     if (features.Length > 0)
                         features += ", ";
                     features += "SMART";
                 }
-                if ((t_flag & 0x4) == 0x4)
+                if ((featureFlags & 0x4) == 0x4)
                 {
                     if (features.Length > 0)
                         features += ", ";
@@ -1364,12 +1362,12 @@ namespace RAMinator
             return String.Format(NumberFormatInfo.InvariantInfo, "{0:0}{1}", size, sizes[i]);
         }
 
-        private string GetSizeKBytesAsString(ulong bytes)
+        private string GetSizeKBytesAsString(ulong kilobytes)
         {
             string[] sizes = new string[8] { "KB", "MB", "GB", "TB", "PB", "EB", "ZB", "YB" };
 
             int i = 0;
-            double size = System.Convert.ToDouble(bytes);
+            double size = System.Convert.ToDouble(kilobytes);
             // Same scaling as the byte version but the input starts in kilobytes, e.g. 8388608 KB
             // gives 8.0GB; one decimal is kept because visible memory is rarely a whole number of
             // gigabytes.
@@ -1382,12 +1380,12 @@ namespace RAMinator
             return String.Format(NumberFormatInfo.InvariantInfo, "{0:0.0}{1}", size, sizes[i]);
         }
 
-        private string GetSizeCapacityMBytesAsString(float bytes)
+        private string GetSizeCapacityMBytesAsString(float megabytes)
         {
             string[] sizes = new string[7] { "MB", "GB", "TB", "PB", "EB", "ZB", "YB" };
 
             int i = 0;
-            double size = System.Convert.ToDouble(bytes);
+            double size = System.Convert.ToDouble(megabytes);
             // Input starts in megabytes, e.g. 953869 MB gives 931.51GB; two decimals are kept for
             // drive capacities.
             while ((int)(size / 1024d) > 0 && i < 7)
