@@ -153,8 +153,8 @@ namespace RAMinator
         public static string IDS_IMAGE_RATINGSTAR => LTVAR("IDS_IMAGE_RATINGSTAR");
         public static string IDS_IMAGE_PROGRESS => LTVAR("IDS_IMAGE_PROGRESS");
         public static string IDS_ERRMSG_TITEL => LTVAR("IDS_ERRMSG_TITEL");
-        public static string IDS_ERROR_URLIDS_ERROR_URL1 => LTVAR("IDS_ERROR_URLIDS_ERROR_URL1");
-        public static string IDS_ERROR_URLIDS_ERROR_URL2 => LTVAR("IDS_ERROR_URLIDS_ERROR_URL2");
+        public static string IDS_ERROR_URL1 => LTVAR("IDS_ERROR_URL1");
+        public static string IDS_ERROR_URL2 => LTVAR("IDS_ERROR_URL2");
         public static string IDS_LINK_USAGEINFOS => LTVAR("IDS_LINK_USAGEINFOS");
         public static string IDS_LINK_CONTACT => LTVAR("IDS_LINK_CONTACT");
         public static string IDS_LINK_LANGUAGE => LTVAR("IDS_LINK_LANGUAGE");

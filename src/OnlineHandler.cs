@@ -26,9 +26,9 @@ namespace RAMinator
             try
             {
                 string appvers = Assembly.GetExecutingAssembly().GetName().Version.ToString();
-                string wurl = Properties.Settings.Default.ReportServer + Constants.URL_ALLARIX_CHECKIF + String.Format("&v={0}", appvers);
+                string url = Properties.Settings.Default.ReportServer + Constants.URL_ALLARIX_CHECKIF + String.Format("&v={0}", appvers);
                 // A body-less POST is sent; the version travels in the query string.
-                var response = await client.PostAsync(wurl, null);
+                var response = await client.PostAsync(url, null);
                 // A status other than success, such as an error page, counts as a failure.
                 response.EnsureSuccessStatusCode();
                 versionCheck = await response.Content.ReadAsStringAsync();
@@ -43,8 +43,8 @@ namespace RAMinator
         {
             try
             {
-                string wurl = Properties.Settings.Default.ReportServer + String.Format(Constants.URL_ALLARIX_RATING, count);
-                var response = await client.PostAsync(wurl, null);
+                string url = Properties.Settings.Default.ReportServer + String.Format(Constants.URL_ALLARIX_RATING, count);
+                var response = await client.PostAsync(url, null);
                 string result = await response.Content.ReadAsStringAsync();
                 // The body is read before the status check, so an error body is discarded.
                 if (!response.IsSuccessStatusCode)
@@ -105,8 +105,8 @@ namespace RAMinator
                 // Always sent as "report.txt", whatever the local file is called.
                 form.Add(new ByteArrayContent(file_bytes, 0, file_bytes.Length), "resultfile", "report.txt");
 
-                string wurl = Properties.Settings.Default.ReportServer + Constants.URL_ALLARIX_UPLOADIF;
-                var response = await client.PostAsync(wurl, form);
+                string url = Properties.Settings.Default.ReportServer + Constants.URL_ALLARIX_UPLOADIF;
+                var response = await client.PostAsync(url, form);
                 ReportId = await response.Content.ReadAsStringAsync();
                 
                 if (!response.IsSuccessStatusCode)

@@ -37,22 +37,22 @@ namespace RAMinator
                 using (ManagementObjectCollection objects = searcher.Get())
                 // Win32_OperatingSystem normally yields one instance; a second instance would make
                 // Add throw on a duplicate property name.
-                foreach (ManagementObject processor in objects)
+                foreach (ManagementObject operatingSystem in objects)
                 {
-                    PropertyDataCollection props = processor.Properties;
+                    PropertyDataCollection props = operatingSystem.Properties;
 
                     foreach (PropertyData property in props)
                     {
                         Properties.Add(property.Name, property.Value);
                     }
-                    processor.Dispose();
+                    operatingSystem.Dispose();
                 }
             }
             catch (Exception ex)
             {
                 // The raw WMI message goes only to the trace; the user sees a localized message
                 // carrying code 4290.
-                Trace.Write("WMI-Access problems: " + ex.Message.ToString());
+                Trace.Write("WMI-Access problems: " + ex.Message);
                 throw new Exception(String.Format(LT.IDS_ERR_APIINIT, "WMIAccess", "4290"));
             }
             return Properties;
@@ -93,7 +93,7 @@ namespace RAMinator
             }
             catch (Exception ex)
             {
-                Trace.Write("WMI-Access problems: " + ex.Message.ToString());
+                Trace.Write("WMI-Access problems: " + ex.Message);
                 // Code 4291 distinguishes a failure here from the OS query's 4290.
                 throw new Exception(String.Format(LT.IDS_ERR_APIINIT, "WMIAccess", "4291"));
             }
