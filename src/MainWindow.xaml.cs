@@ -54,9 +54,6 @@ namespace RAMinator
             framePageResult.Margin = animSummary.From.Value;
             framePageResult.Visibility = Visibility.Visible;
 
-            children = storyboard.Children;
-            anims = children.Cast<ThicknessAnimation>().ToArray();
-
             storyboard.Begin();
         }
 

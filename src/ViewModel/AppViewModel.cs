@@ -499,7 +499,6 @@ namespace RAMinator.ViewModel
 				string entityTitle = entity.Key;
 				string entityValue = entity.Value;
 				string entityImage = null;
-				string entityCommnet = string.Empty;
 				bool entityHasTopBorder = false;
 
 				if (entity.Key == "O/S")
